@@ -4,6 +4,7 @@ using Enterprise.Common;
 using Enterprise.Common.Ksn;
 using Enterprise.Common.Logging;
 using Enterprise.Common.Threading;
+using Enterprise.Configuration.Subsets.Updates;
 using Enterprise.UpdaterFacade.UpdaterServices.Adapters;
 using Enterprise.UpdaterPDK.Interfaces;
 
