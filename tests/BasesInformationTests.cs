@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Enterprise.Common;
 using Enterprise.Common.Logging;
 using Enterprise.Common.Patterns.ObjectsPooling;
 using Enterprise.Common.Services.ServiceProcessManagement;
