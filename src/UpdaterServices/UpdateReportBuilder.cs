@@ -70,6 +70,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
                 // Resets all per-update state. It must be called before progress arrives, or sizes
                 // from an earlier run leak into the totals.
                 _lastPercent = 0;
+                _lastDownloadedSize = 0;
                 _statistics.Clear();
                 _builder.Clear();
                 _builder.AppendLine("; --- Settings ---");
