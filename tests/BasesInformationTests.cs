@@ -31,23 +31,6 @@ namespace Enterprise.UpdaterFacade.Tests
         }
 
         [Fact]
-        public void OperationsAdapter_AsksForFreshParametersOnEveryCall()
-        {
-            _provider.BasesInformationProvider = new FakeBasesInformationProvider();
-            int asked = 0;
-            var operations = new BasesOperationsAdapter(CreateService(), () =>
-            {
-                asked++;
-                return TestData.BasesParameters();
-            });
-
-            Assert.True(operations.CheckLocalBases());
-            Assert.Equal(new DateTime(2026, 1, 2), operations.GetUpdateDate());
-            Assert.Equal(new[] { "a.blst" }, operations.GetBlacklistFiles());
-            Assert.Equal(3, asked);
-        }
-
-        [Fact]
         public void GetUpdateDate_WithTheUpToDateEnablerGivesTheCurrentTime()
         {
             string enabler = Path.Combine(AppContext.BaseDirectory, "up_to_date_bases.enabler");

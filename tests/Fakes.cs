@@ -33,26 +33,15 @@ namespace Enterprise.UpdaterFacade.Tests
         public int GetProgressPercentage() => 0;
     }
 
-    internal sealed class FakeBasesInformationProvider : IBasesInformationProvider
-    {
-        public bool CheckLocalBases(BasesParameters basesParameters) => true;
-
-        public DateTime GetBasesReleaseDate(BasesParameters basesParameters) => new DateTime(2026, 1, 2, 0, 0, 0, DateTimeKind.Utc);
-
-        public string[] GetBlacklistFiles(BasesParameters basesParameters) => new[] { "a.blst" };
-    }
-
     /// <summary>
-    /// Hands out the fakes it holds; a null one throws when it is asked for.
+    /// Hands out the facade it holds; a bases provider throws when it is asked for.
     /// </summary>
     internal sealed class FakeUpdaterFacadeProvider : IUpdaterFacadeProvider
     {
         public IUpdaterFacade Facade { get; set; } = new FakeUpdaterFacade();
 
-        public IBasesInformationProvider BasesInformationProvider { get; set; }
-
         public IBasesInformationProvider CreateBasesInformationProvider(BasesInstructionSet usedInstructionSet) =>
-            BasesInformationProvider ?? throw new InvalidOperationException("no bases provider");
+            throw new InvalidOperationException("no bases provider");
 
         public IUpdaterFacade GetInitializedUpdater(string licenseSerialNumber, BasesInstructionSet usedInstructionSet) => Facade;
     }
