@@ -25,7 +25,7 @@ namespace Enterprise.UpdaterFacade
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "{0}: {1}, {2}: {3}, {4}: ", nameof(ApplicationName), ApplicationName, nameof(ApplicationId), ApplicationId, nameof(Components))
-				+ string.Format(CultureInfo.InvariantCulture, "{0}", (object)Components);
+				+ string.Join(", ", Components);
 		}
 	}
 }
