@@ -66,7 +66,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
             {
                 // A user-specified source is shown by its URI; any other kind is shown with a
                 // fixed label.
-                string str = updateSource.UpdateSourceKind == UpdateSourceKind.UserSpecified ? updateSource.UpdateSourceUri : "Daldario Servers";
+                string updateSourceText = updateSource.UpdateSourceKind == UpdateSourceKind.UserSpecified ? updateSource.UpdateSourceUri : "Daldario Servers";
                 // Resets all per-update state. It must be called before progress arrives, or sizes
                 // from an earlier run leak into the totals.
                 _lastPercent = 0;
@@ -75,7 +75,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
                 _builder.Clear();
                 _builder.AppendLine("; --- Settings ---");
                 _builder.AppendLine("; Update sources:");
-                _builder.AppendLine("\t" + str);
+                _builder.AppendLine("\t" + updateSourceText);
                 _builder.AppendLine("; ------------------");
                 _updateStartTime = DateTime.UtcNow;
             }
@@ -93,16 +93,16 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
                 // pass and the statistics block again.
                 _statistics.Add(_lastDownloadedSize);
                 DateTime utcNow = DateTime.UtcNow;
-                TimeSpan timeSpan = utcNow - _updateStartTime;
-                long num = _statistics.Sum();
-                double num1 = num / timeSpan.TotalSeconds;
+                TimeSpan timeSpent = utcNow - _updateStartTime;
+                long trafficSize = _statistics.Sum();
+                double speed = trafficSize / timeSpent.TotalSeconds;
                 _builder.AppendLine(";  --- Statistics ---");
                 _builder.AppendLine("; Time Start:\t" + FormatDateTime(_updateStartTime));
                 _builder.AppendLine("; Time Finish:\t" + FormatDateTime(utcNow));
-                _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Total time spent:\t{0}", timeSpan));
+                _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Total time spent:\t{0}", timeSpent));
                 _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Completion:\t{0}%", _lastPercent));
-                _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Estimated traffic size={0}", num));
-                _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Speed:\t{0} B/sec", num1));
+                _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Estimated traffic size={0}", trafficSize));
+                _builder.AppendLine(string.Format(CultureInfo.InvariantCulture, "; Speed:\t{0} B/sec", speed));
                 _builder.AppendLine("; " + _updateResult);
                 _builder.AppendLine(";  ------------------");
                 return _builder.ToString();
