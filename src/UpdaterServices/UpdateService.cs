@@ -136,10 +136,10 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
         /// </summary>
         private UpdateResultCode GetTotalUpdateResultCode(UpdateResultCode selfUpdateResultCode, UpdateResultCode updaterResultCode)
         {
-            bool isInteresting = selfUpdateResultCode != UpdateResultCode.SelfUpdateStillInProgress;
-            bool isErrorOrNoUpdates = updaterResultCode == UpdateResultCode.Success ||
-                                      updaterResultCode == UpdateResultCode.SelfUpdateStillInProgress;
-            if (isInteresting && isErrorOrNoUpdates)
+            bool isSelfUpdateFinished = selfUpdateResultCode != UpdateResultCode.SelfUpdateStillInProgress;
+            bool isBasesUpdateWithoutError = updaterResultCode == UpdateResultCode.Success ||
+                                             updaterResultCode == UpdateResultCode.SelfUpdateStillInProgress;
+            if (isSelfUpdateFinished && isBasesUpdateWithoutError)
                 return selfUpdateResultCode;
             return updaterResultCode;
         }
