@@ -38,8 +38,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
         {
             using (_concurrenceGuard.Guard())
             {
-                var basesInformationProvider = GetBasesInformationProvider(basesParameters);
-                return basesInformationProvider.CheckLocalBases(basesParameters);
+                return GetBasesInformationProvider(basesParameters).CheckLocalBases(basesParameters);
             }
         }
 
@@ -54,8 +53,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
                 // released right now, and the provider is never asked.
                 if (SpecialBehaviourFileExistsChecker.DoesFileExistInProductBinaryDirectory("up_to_date_bases.enabler"))
                     return _currentTimeProvider.GetCurrentLocalTime();
-                var basesInformationProvider = GetBasesInformationProvider(basesParameters);
-                return basesInformationProvider.GetBasesReleaseDate(basesParameters);
+                return GetBasesInformationProvider(basesParameters).GetBasesReleaseDate(basesParameters);
             }
         }
 
@@ -66,8 +64,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
         {
             using (_concurrenceGuard.Guard())
             {
-                IBasesInformationProvider basesInformationProvider = GetBasesInformationProvider(basesParameters);
-                return basesInformationProvider.GetBlacklistFiles(basesParameters);
+                return GetBasesInformationProvider(basesParameters).GetBlacklistFiles(basesParameters);
             }
         }
 

@@ -88,10 +88,7 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
         {
             lock (_lock)
             {
-                IUpdaterFacade updaterFacade = _updaterFacade;
-                if (updaterFacade == null)
-                    return;
-                updaterFacade.SendStatistics(isUpdateSuccessed);
+                _updaterFacade?.SendStatistics(isUpdateSuccessed);
             }
         }
 
@@ -108,11 +105,8 @@ namespace Enterprise.UpdaterFacade.UpdaterServices
         {
             lock (_lock)
             {
-                IUpdaterFacade updaterFacade = _updaterFacade;
-                if (updaterFacade == null)
-                    return;
                 // Does nothing when no update has run yet.
-                updaterFacade.CancelUpdate();
+                _updaterFacade?.CancelUpdate();
             }
         }
 

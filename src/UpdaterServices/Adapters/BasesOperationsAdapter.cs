@@ -24,20 +24,17 @@ namespace Enterprise.UpdaterFacade.UpdaterServices.Adapters
         /// </summary>
         public bool CheckLocalBases() 
         {
-            IBasesInformationService basesInformationService = GetBasesInformationService();
-            return basesInformationService.CheckLocalBases(_getBasesParameters());
+            return GetBasesInformationService().CheckLocalBases(_getBasesParameters());
         }
 
         public DateTime GetUpdateDate()
         {
-            IBasesInformationService basesInformationService = GetBasesInformationService();
-            return basesInformationService.GetUpdateDate(_getBasesParameters());
+            return GetBasesInformationService().GetUpdateDate(_getBasesParameters());
         }
 
         public string[] GetBlacklistFiles()
         {
-            IBasesInformationService basesInformationService = GetBasesInformationService();
-            return basesInformationService.GetBlacklistFiles(_getBasesParameters());
+            return GetBasesInformationService().GetBlacklistFiles(_getBasesParameters());
         }
 
         private IBasesInformationService GetBasesInformationService()
